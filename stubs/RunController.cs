@@ -234,19 +234,25 @@ namespace Stubs
         }
 
         /// <summary>
-        /// The client's command to stop the whole workflow: the active injections are aborted.
+        /// The client's command to stop the whole workflow. Once a step listens, the termination is
+        /// requested, the active injections are aborted and StopWorkflowRequested is raised.
         /// </summary>
         public void StopWorkflow()
         {
-            this.WorkflowTerminationRequested = true;
-            foreach (Injection injection in this.Experiment.Injections.Where(injection => ActiveStates.Contains(injection.Status)))
-            {
-                injection.Status = InjectionStatus.Aborted;
-            }
-
             this.Record("StopWorkflow");
             this.CountStop();
-            this.RaiseLater(() => this.StopWorkflowRequested, () => this.StopWorkflowRequested?.Invoke(this, EventArgs.Empty));
+            this.RaiseLater(
+                () => this.StopWorkflowRequested,
+                () =>
+                {
+                    this.WorkflowTerminationRequested = true;
+                    foreach (Injection injection in this.Experiment.Injections.Where(injection => ActiveStates.Contains(injection.Status)))
+                    {
+                        injection.Status = InjectionStatus.Aborted;
+                    }
+
+                    this.StopWorkflowRequested?.Invoke(this, EventArgs.Empty);
+                });
         }
 
         /// <summary>
