@@ -57,7 +57,7 @@ namespace Stubs
 
             var builder = new ContainerBuilder();
             builder.Populate(services);
-            builder.RegisterAssemblyTypes(typeof(StepBase).Assembly).AssignableTo<WorkflowCore.Interface.IStepBody>().AsSelf();
+            builder.RegisterAssemblyTypes(typeof(StepBase).Assembly).AssignableTo<IStepBody>().AsSelf();
             builder.RegisterType<Action1>().Named<ActionBase>("Action1");
             builder.RegisterType<Action2>().Named<ActionBase>("Action2");
             builder.RegisterInstance(new RunController(experiment)).AsSelf();
