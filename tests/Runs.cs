@@ -21,7 +21,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
         /// <summary>
         /// Makes an experiment whose injections run the named actions.
         /// </summary>
-        public static Experiment NewExperiment(int count, string preAction = "Action1", string action = "Action2", string postAction = "Action1")
+        public static Experiment NewExperiment(int count, string preAction = "Action1", string action = "Action2")
         {
             var experiment = new Experiment { ExperimentName = "Test" };
             for (var i = 0; i < count; i++)
@@ -31,7 +31,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
                     Id = $"I{i}",
                     PreAction = preAction,
                     Action = action,
-                    PostAction = postAction,
+                    PostAction = "Action1",
                     RawFileNameWithoutExtension = $"Sample{i}",
                 });
             }
