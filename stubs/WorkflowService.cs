@@ -52,7 +52,7 @@ namespace Stubs
         public WorkflowService(Experiment experiment, Action<ContainerBuilder> register = null)
         {
             var services = new ServiceCollection();
-            services.AddLogging(logging => logging.AddConsole().SetMinimumLevel(LogLevel.Warning));
+            services.AddLogging(logging => logging.AddConsole().SetMinimumLevel(LogLevel.Information).AddFilter("WorkflowCore", LogLevel.Warning));
             services.AddWorkflow();
 
             var builder = new ContainerBuilder();
