@@ -17,7 +17,8 @@ namespace Stubs
     /// <summary>
     /// The run of one experiment. Every call is printed and kept in <see cref="Lines" />. A
     /// notification or a stop is raised once a step listens, after a short pause, so that the
-    /// step is waiting by then; a notification still pending when a stop comes is dropped.
+    /// step is waiting by then; a notification still pending when a stop comes is dropped. The stop
+    /// for an action's error is raised at once, to the step that reports it.
     /// </summary>
     public class RunController : IWorkflowRunController
     {
@@ -183,7 +184,8 @@ namespace Stubs
         {
             this.Record($"Error: {injectionId} | {timing} | {status} | {message}");
             this.InjectionErrorTiming = timing;
-            this.StopInjection(new InjectionErrorEventArgs { ErrorSource = timing });
+            this.CountStop();
+            this.StopInjectionRequested?.Invoke(this, new InjectionErrorEventArgs { ErrorSource = timing });
         }
 
         /// <inheritdoc />
