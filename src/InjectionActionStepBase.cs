@@ -219,6 +219,7 @@ namespace Brimerel.Xcalibur.Service.Workflow
 
         private void ControllerStopWorkflowRequested(object sender, EventArgs e)
         {
+            IsStopped = true;
             _cancellationTrigger.Cancel();
             Controller.Complete();
 
