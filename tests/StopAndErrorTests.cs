@@ -79,9 +79,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
         [Fact]
         public void PreAcquisitionUserErrorIsReportedAfterItsDelay()
         {
-            using var service = new WorkflowService(
-                Runs.NewExperiment(1, preAction: "Waiting"),
-                builder => builder.RegisterType<WaitingAction>().Named<ActionBase>("Waiting"));
+            using var service = WithWaitingAction(Runs.NewExperiment(1, preAction: "Waiting"));
             var data = new CommonContext { InjectionCount = 1, PreAcquisitionUserErrorDelay = 100, ActionOnError = ErrorActionTypes.Break };
             service.Run("CommonWorkflow", data, Runs.Timeout);
 
@@ -90,6 +88,40 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
             Assert.DoesNotContain(Environment.NewLine, error);
             Assert.Equal(InjectionStatus.Error, service.Controller.Experiment.Injections[0].Status);
             Assert.DoesNotContain(service.Controller.Lines, line => line.StartsWith("StartAcquisition"));
+        }
+
+        [Fact]
+        public void PostAcquisitionUserErrorEndsTheInjectionInErrorAndBreaksTheRun()
+        {
+            var experiment = Runs.NewExperiment(2);
+            ((Injection)experiment.Injections[0]).PostAction = "Waiting";
+            using var service = WithWaitingAction(experiment);
+            var data = new CommonContext { InjectionCount = 2, PostAcquisitionUserErrorDelay = 150, ActionOnError = ErrorActionTypes.Break };
+            var id = service.Run("CommonWorkflow", data, Runs.Timeout);
+
+            var error = Assert.Single(service.Controller.Lines, line => line.StartsWith("Error: "));
+            Assert.StartsWith("Error: I0 | PostAcquiring | PostAcquiring error | ", error);
+            var statuses = experiment.Injections.Select(injection => injection.Status);
+            Assert.Equal(new[] { InjectionStatus.Error, InjectionStatus.Terminated }, statuses);
+            Assert.Equal(id, service.RunHost.ExitedWorkflowId);
+        }
+
+        [Fact]
+        public void StopWorkflowDuringThePreActionStartsNoAcquisition()
+        {
+            var experiment = Runs.NewExperiment(2, preAction: "Waiting");
+            using var service = WithWaitingAction(experiment);
+            var controller = service.Controller;
+            var id = service.Start("CommonWorkflow", new CommonContext { InjectionCount = 2 });
+            Assert.True(controller.WaitForLine("Injection 0: PreAcquiring", Runs.Timeout));
+
+            controller.StopWorkflow();
+            service.WaitForEnd(id, Runs.Timeout);
+
+            Assert.DoesNotContain(controller.Lines, line => line.StartsWith("StartAcquisition"));
+            Assert.Equal(InjectionStatus.Aborted, experiment.Injections[0].Status);
+            Assert.Contains("Complete", controller.Lines);
+            Assert.Equal(id, service.RunHost.ExitedWorkflowId);
         }
 
         [Fact]
@@ -152,10 +184,18 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
         private static WorkflowService StartAcquiringUntilStopped(Experiment experiment, CommonContext data, out string id)
         {
             ((Injection)experiment.Injections[0]).Action = "Waiting";
-            var service = new WorkflowService(experiment, builder => builder.RegisterType<WaitingAction>().Named<ActionBase>("Waiting"));
+            var service = WithWaitingAction(experiment);
             id = service.Start("CommonWorkflow", data);
             Assert.True(service.Controller.WaitForLine("DoAcquisitionPrep: injection 0, raw file Sample0", Runs.Timeout));
             return service;
+        }
+
+        /// <summary>
+        /// The service's wiring with the action "Waiting", which runs until it is stopped.
+        /// </summary>
+        private static WorkflowService WithWaitingAction(Experiment experiment)
+        {
+            return new WorkflowService(experiment, builder => builder.RegisterType<WaitingAction>().Named<ActionBase>("Waiting"));
         }
 
         /// <summary>
