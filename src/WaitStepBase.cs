@@ -94,10 +94,11 @@ namespace Brimerel.Xcalibur.Service.Workflow
         }
 
         /// <summary>
-        /// CleanUp can run from both the workflow thread and controller event threads. The lock and
-        /// the null check make the event close only once.
+        /// CleanUp can run from both the workflow thread and controller event threads. The event
+        /// threads pass false, so only the workflow thread closes the event, once its wait is over;
+        /// the lock and the null check make the event close only once.
         /// </summary>
-        protected void CleanUp()
+        protected void CleanUp(bool closeEvent = true)
         {
             lock (_lock)
             {
@@ -106,7 +107,7 @@ namespace Brimerel.Xcalibur.Service.Workflow
                 Controller.NotificationFired -= ControllerNotificationFired;
 
                 //Only free AutoResetEvent here - must be in lock protection
-                if (AutoResetEvent != null)
+                if (closeEvent && AutoResetEvent != null)
                 {
                     AutoResetEvent.Close();
                     AutoResetEvent = null;
@@ -119,11 +120,10 @@ namespace Brimerel.Xcalibur.Service.Workflow
             if (string.Equals(e, EventName))
             {
                 Logger.LogInformation($"Event {EventName} received");
-                // Set runs before CleanUp because CleanUp closes the event and nulls it, and the
-                // waiting thread needs the signal first.
-                AutoResetEvent.Set();
+                // The event stays open, so a signal that comes before the wait is kept for it.
+                SetEvent();
 
-                CleanUp();
+                CleanUp(false);
             }
         }
 
@@ -135,14 +135,25 @@ namespace Brimerel.Xcalibur.Service.Workflow
         private void ControllerStopWorkflowRequested(object sender, EventArgs e)
         {
             Controller.Complete();
-            AutoResetEvent.Set();
+            SetEvent();
 
-            CleanUp();
+            CleanUp(false);
         }
 
         protected bool CheckInjectionStopped(IStepExecutionContext context)
         {
             return Controller.InjectionStopRequested;
+        }
+
+        /// <summary>
+        /// Signals the event, unless the workflow thread has already closed it.
+        /// </summary>
+        protected void SetEvent()
+        {
+            lock (_lock)
+            {
+                AutoResetEvent?.Set();
+            }
         }
 
         protected virtual void HandleStopInjectionRequested(EventArgs eventArgs)
@@ -164,10 +175,8 @@ namespace Brimerel.Xcalibur.Service.Workflow
                     Controller.UpdateInjectionStatus(_contextData.CurrentInjection, InjectionStatus.Cancelled);
                 }
                 
-                // The null-conditional guards against CleanUp having already released the event on
-                // another thread.
-                AutoResetEvent?.Set();
-                CleanUp();
+                SetEvent();
+                CleanUp(false);
             }
         }
     }
@@ -185,9 +194,9 @@ namespace Brimerel.Xcalibur.Service.Workflow
         protected override void HandleStopInjectionRequested(EventArgs eventArgs)
         {
             Controller.InjectionStopRequested = true;
-            AutoResetEvent.Set();
+            SetEvent();
 
-            CleanUp();
+            CleanUp(false);
         }
 
         public override ExecutionResult Run(IStepExecutionContext context)

@@ -268,6 +268,16 @@ namespace Stubs
         }
 
         /// <summary>
+        /// The instrument reports a notification now: raises NotificationFired on the calling thread.
+        /// </summary>
+        /// <param name="name">The notification's name.</param>
+        public void Notify(string name)
+        {
+            this.Record($"Notification: {name}");
+            this.NotificationFired?.Invoke(this, name);
+        }
+
+        /// <summary>
         /// Prints a line and keeps it.
         /// </summary>
         /// <param name="line">The line.</param>
@@ -302,16 +312,6 @@ namespace Stubs
                     }
                 },
                 TaskCreationOptions.LongRunning);
-        }
-
-        /// <summary>
-        /// Raises NotificationFired.
-        /// </summary>
-        /// <param name="name">The notification's name.</param>
-        private void Notify(string name)
-        {
-            this.Record($"Notification: {name}");
-            this.NotificationFired?.Invoke(this, name);
         }
 
         /// <summary>

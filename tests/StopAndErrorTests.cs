@@ -9,12 +9,14 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
     using Brimerel.Xcalibur.Common.Models.Action;
     using Brimerel.Xcalibur.Common.Models.Experiment.Events;
     using Brimerel.Xcalibur.Common.Models.Workflow;
+    using Brimerel.Xcalibur.Service.Contracts.Workflow;
     using Brimerel.Xcalibur.Service.Workflow.Common.Steps;
     using Brimerel.Xcalibur.Service.Workflow.Common.Tools;
 
     using Stubs;
 
     using WorkflowCore.Interface;
+    using WorkflowCore.Models;
 
     using Xunit;
 
@@ -160,7 +162,14 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
         [Fact]
         public void WaitWorkflowResumeWaitsOnlyWithAStopPending()
         {
-            using var service = new WorkflowService(Runs.NewExperiment(1));
+            var resumeBeforeTheStepRuns = false;
+            using var service = new WorkflowService(Runs.NewExperiment(1), builder => builder.RegisterType<WaitWorkflowResume>().OnActivated(step =>
+            {
+                if (resumeBeforeTheStepRuns)
+                {
+                    step.Context.Resolve<RunController>().Notify(RunHostEvents.WorkflowResumed);
+                }
+            }));
             service.Host.RegisterWorkflow<ResumeWorkflow, CommonContext>();
             var controller = service.Controller;
 
@@ -175,6 +184,13 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
             var running = new CommonContext();
             service.Run("ResumeWorkflow", running, Runs.Timeout);
             Assert.False(running.IsResuming);
+
+            // The resume comes once the step listens, before it runs.
+            controller.InjectionStopRequested = true;
+            resumeBeforeTheStepRuns = true;
+            var resumedEarly = new CommonContext();
+            service.Run("ResumeWorkflow", resumedEarly, Runs.Timeout);
+            Assert.True(resumedEarly.IsResuming);
         }
 
         /// <summary>
@@ -209,7 +225,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
 
             public void Build(IWorkflowBuilder<CommonContext> builder)
             {
-                builder.StartWith<WaitWorkflowResume>().Output(data => data.IsResuming, step => step.IsResuming);
+                builder.StartWith<WaitWorkflowResume>().OnError(WorkflowErrorHandling.Terminate).Output(data => data.IsResuming, step => step.IsResuming);
             }
         }
     }
