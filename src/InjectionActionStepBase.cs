@@ -78,11 +78,14 @@ namespace Brimerel.Xcalibur.Service.Workflow
                 return ExecutionResult.Next();
             }
 
-            var result = Execute(context);
-
-            Cleanup();
-
-            return result;
+            try
+            {
+                return Execute(context);
+            }
+            finally
+            {
+                Cleanup();
+            }
         }
 
         protected virtual void SetUserError(CancellationTrigger cancellationTrigger, ExperimentWorkflowContextBase context)

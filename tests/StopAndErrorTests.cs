@@ -79,6 +79,23 @@ namespace Brimerel.Xcalibur.Service.Workflow.Tests
         }
 
         [Fact]
+        public void PreActionThatCannotBeBuiltLeavesNoStepListeningInTheNextRun()
+        {
+            var experiment = Runs.NewExperiment(1, preAction: "Unbuildable");
+            using var service = new WorkflowService(experiment, builder =>
+            {
+                builder.Register<ActionBase>(context => throw new InvalidOperationException("Pump not connected")).Named<ActionBase>("Unbuildable");
+                builder.RegisterType<ThrowingAction>().Named<ActionBase>("Throwing");
+            });
+            service.Run("CommonWorkflow", new CommonContext { InjectionCount = 1, ActionOnError = ErrorActionTypes.Break }, Runs.Timeout);
+
+            ((Injection)experiment.Injections[0]).PreAction = "Throwing";
+            service.Run("CommonWorkflow", new CommonContext { InjectionCount = 1, ActionOnError = ErrorActionTypes.Break }, Runs.Timeout);
+
+            Assert.Equal(new[] { "Queued", "PreAcquiring", "Queued", "PreAcquiring", "Error" }, Runs.StatusesOf(service.Controller, 0));
+        }
+
+        [Fact]
         public void PreAcquisitionUserErrorIsReportedAfterItsDelay()
         {
             using var service = WithWaitingAction(Runs.NewExperiment(1, preAction: "Waiting"));
