@@ -109,7 +109,7 @@ namespace Brimerel.Xcalibur.Service.Workflow
                     {
                         owned.Value.Error += ActionError;
 
-                        if (owned?.Value is IExperimentAction p)
+                        if (owned.Value is IExperimentAction p)
                         {
                             p.SetController(Controller);
                         }
@@ -179,8 +179,7 @@ namespace Brimerel.Xcalibur.Service.Workflow
                 var firstLineIndex = errorMessage.IndexOf(Environment.NewLine, StringComparison.Ordinal);
                 if (firstLineIndex >= 0)
                 {
-                    status = errorMessage.Substring(0,
-                        errorMessage.IndexOf(Environment.NewLine, StringComparison.Ordinal));
+                    status = errorMessage.Substring(0, firstLineIndex);
                 }
             }
             catch (Exception)

@@ -28,8 +28,7 @@ namespace Brimerel.Xcalibur.Service.Workflow
                 return ExecutionResult.Next();
             }
 
-            var result = Execute(context);
-            return result;
+            return Execute(context);
         }
 
         protected bool CheckTerminated(IStepExecutionContext context)

@@ -42,7 +42,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Common.Steps
             Console.WriteLine($"Common workflow: [{Thread.CurrentThread.ManagedThreadId}] Do Acquisition called");
 
             // Acquisition preparation must happen before the base class runs the action.
-            this.Controller.DoAcquisitionPrep(((ExperimentWorkflowContextBase)context.Workflow.Data));
+            this.Controller.DoAcquisitionPrep((ExperimentWorkflowContextBase)context.Workflow.Data);
 
             return base.Execute(context);
         }

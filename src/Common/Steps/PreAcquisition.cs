@@ -67,7 +67,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Common.Steps
             // Logs the thread id to help trace which thread runs each step.
             this.Logger.LogInformation($"Common workflow: [{Thread.CurrentThread.ManagedThreadId}] Pre Acquisition called");
 
-            var workflowContext = ((ExperimentWorkflowContextBase)context.Workflow.Data);
+            var workflowContext = (ExperimentWorkflowContextBase)context.Workflow.Data;
 
             // The status is set before the action runs so clients see pre-acquiring while it
             // works.

@@ -43,9 +43,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Common.Steps
             Controller.IsStartingUp = IsStartingUp;
             Controller.IsShuttingDown = IsShuttingDown;
 
-            var result = base.Execute(context);
-
-            return result;
+            return base.Execute(context);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Standard.Steps
 
             if (Controller.WorkflowTerminationRequested)
             {
-                ((WorkflowContextBase)data).IsTerminated = true;
+                data.IsTerminated = true;
                 return ExecutionResult.Next();
             }
 
