@@ -16,9 +16,9 @@ namespace Brimerel.Xcalibur.Service.Workflow
 
         public event EventHandler<string> EventRaised;
 
-        public void RaiseEvent(string evenName)
+        public void RaiseEvent(string eventName)
         {
-            EventRaised?.Invoke(this, evenName);
+            EventRaised?.Invoke(this, eventName);
         }
 
         public void SetCancellationToken(CancellationToken token)

@@ -109,9 +109,9 @@ namespace Brimerel.Xcalibur.Service.Workflow
                     {
                         owned.Value.Error += ActionError;
 
-                        if (owned.Value is IExperimentAction p)
+                        if (owned.Value is IExperimentAction experimentAction)
                         {
-                            p.SetController(Controller);
+                            experimentAction.SetController(Controller);
                         }
                     }
 

@@ -21,8 +21,8 @@ namespace Brimerel.Xcalibur.Service.Contracts.Workflow
         /// <summary>
         /// Raises EventRaised with the event's name.
         /// </summary>
-        /// <param name="evenName">The event's name.</param>
-        void RaiseEvent(string evenName);
+        /// <param name="eventName">The event's name.</param>
+        void RaiseEvent(string eventName);
 
         /// <summary>
         /// Sets the token whose cancellation raises CancelRequested.
