@@ -22,7 +22,7 @@ namespace Brimerel.Xcalibur.Service.Workflow.Common.Steps
         public WaitInjectionResume(IWorkflowRunHost runHost, IGlobalLogger logger)
             : base(runHost, logger)
         {
-            EventName = "WorkflowResumed";
+            EventName = RunHostEvents.WorkflowResumed;
             IsResuming = false;
         }
 
