@@ -27,8 +27,8 @@ namespace Brimerel.Xcalibur.Service.Workflow.Standard.Steps
         public WaitSampleComplete(IWorkflowRunHost runHost, IGlobalLogger logger)
             : base(runHost, logger)
         {
-            // WorkflowCore resumes this step only when an event with this name is published for
-            // the workflow; the name must match what the acquisition side raises.
+            // The base wait ends only when the controller fires a notification with this name;
+            // the name must match what the acquisition side raises.
             this.EventName = "SampleComplete";
 
             this.Logger.LogInformation("Standard workflow: WaitSampleComplete created.");
